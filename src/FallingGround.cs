@@ -1,0 +1,69 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+
+/// <summary>
+/// The required collider lets OnCollisionEnter2D fire; the cat must touch this object's collider.
+/// </summary>
+[RequireComponent(typeof(Collider2D))]
+public class FallingGround : MonoBehaviour
+{
+    [SerializeField] private Tilemap visualGround;
+    [SerializeField] private Tilemap groundFill;
+
+    [SerializeField] private AnimationCurve shake;
+    [SerializeField] private float shakeTime;
+    [SerializeField] private float shakeSpeed;
+    [SerializeField] private float fadeTime;
+    [SerializeField] private float awakeDelay;
+    void Awake()
+    {
+        // Only a positive delay starts shaking on its own. Zero or less waits for the cat to touch
+        // it.
+        if(awakeDelay > 0){
+            StartCoroutine(DelayAndPlay());
+        }
+    }
+    private IEnumerator DelayAndPlay(){
+        yield return new WaitForSeconds(awakeDelay);
+        yield return ShakeMasterRoutine();
+    }
+    private void OnCollisionEnter2D(Collision2D collision) {
+        // Only objects carrying Cat start a shake, and every new contact starts another routine.
+        if(collision.gameObject.GetComponent<Cat>() != null){
+            StartCoroutine(MasterRoutine());
+        }
+    }
+    private IEnumerator MasterRoutine()
+    {
+        yield return ShakeMasterRoutine();
+    }
+    /// <summary>
+    /// Moves out to a random point within radius intencity, then back to startPos. Each leg stops
+    /// within 0.001 squared distance, about 0.03 units.
+    /// </summary>
+    private IEnumerator ShakeRoutine(Vector2 startPos, float intencity){
+        Vector2 newPos = Random.insideUnitCircle * intencity + startPos;
+
+        while(((Vector2)visualGround.transform.position - newPos).sqrMagnitude > 0.001){
+            visualGround.transform.position = Vector2.MoveTowards(visualGround.transform.position, newPos, shakeSpeed * Time.deltaTime);
+            yield return null;
+        }
+
+        while(((Vector2)visualGround.transform.position - startPos).sqrMagnitude > 0.001){
+            visualGround.transform.position = Vector2.MoveTowards(visualGround.transform.position, startPos, shakeSpeed * Time.deltaTime);
+            yield return null;
+        }
+    }
+    private IEnumerator ShakeMasterRoutine(){        
+        float timer = 0f;
+        // Captured once, so every shake returns to the same rest point instead of drifting.
+        Vector2 startPos = visualGround.transform.position;
+        while(timer < shakeTime){
+            // The curve is sampled on normalised time 0..1. For example, timer 1 with shakeTime 2
+            // samples at 0.5.
+            float intencity = shake.Evaluate(timer / shakeTime);
+            yield return ShakeRoutine(startPos, intencity);
+        }
+    }
+}
