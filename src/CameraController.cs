@@ -41,15 +41,14 @@ public class CameraController : MonoBehaviour
         if (followX)
         {
             // Each step closes speed (a fraction) of the gap; once the gap is no larger than speed
-            // it snaps onto the target's x.
+            // it snaps to the target's x less offset, where the follow was heading.
             if (Mathf.Abs(distance.x) > speed)
             {
                 transform.position += new Vector3(distance.x, 0, 0) * speed;
             }
             else
             {
-                // The snap ignores offset, while the distance test includes it.
-                transform.position = new Vector3(toFollow.position.x, transform.position.y, transform.position.z);
+                transform.position = new Vector3(toFollow.position.x - offset.x, transform.position.y, transform.position.z);
             }
         }
 
@@ -70,7 +69,7 @@ public class CameraController : MonoBehaviour
             }
             else
             {
-                transform.position = new Vector3(transform.position.x, toFollow.position.y, transform.position.z);
+                transform.position = new Vector3(transform.position.x, toFollow.position.y - offset.y, transform.position.z);
             }
         }
     }

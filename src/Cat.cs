@@ -107,10 +107,11 @@ public class Cat : MonoBehaviour
             else
             {
                 // lastUnGrounded is stamped only on the first ungrounded read, so the coyote
-                // window starts when contact was lost.
+                // window starts when contact was lost; not after a jump, which leaves it in the past.
                 if (_isGrounded)
                 {
-                    lastUnGrounded = Time.time;
+                    if (!_isJumping)
+                    { lastUnGrounded = Time.time; }
                     _isGrounded = false;
                 }
 
@@ -227,7 +228,8 @@ public class Cat : MonoBehaviour
         }
 
         jumpBuffered = false;
-        // Pushes lastUnGrounded into the past so the coyote window cannot allow a second jump.
+        // Pushes lastUnGrounded into the past, and IsGrounded does not stamp it while jumping, so
+        // the coyote window cannot allow a second jump.
         lastUnGrounded = -coyotTime;
 
         animator.SetBool("jumping", true);

@@ -37,6 +37,25 @@ public class FallingGround : MonoBehaviour
     private IEnumerator MasterRoutine()
     {
         yield return ShakeMasterRoutine();
+
+        // Both tilemaps fade out, then the ground is removed and whatever stood on it falls.
+        float start = Time.time;
+        float passed = 0;
+
+        while (passed < fadeTime)
+        {
+            passed = Time.time - start;
+
+            float alpha = 1 - (passed / fadeTime);
+            Color col = visualGround.color;
+            visualGround.color = new Color(col.r, col.g, col.b, alpha);
+            col = groundFill.color;
+            groundFill.color = new Color(col.r, col.g, col.b, alpha);
+
+            yield return new WaitForEndOfFrame();
+        }
+
+        Destroy(gameObject);
     }
     /// <summary>
     /// Moves out to a random point within radius intencity, then back to startPos. Each leg stops
@@ -57,6 +76,7 @@ public class FallingGround : MonoBehaviour
     }
     private IEnumerator ShakeMasterRoutine(){        
         float timer = 0f;
+        float start = Time.time;
         // Captured once, so every shake returns to the same rest point instead of drifting.
         Vector2 startPos = visualGround.transform.position;
         while(timer < shakeTime){
@@ -64,6 +84,9 @@ public class FallingGround : MonoBehaviour
             // samples at 0.5.
             float intencity = shake.Evaluate(timer / shakeTime);
             yield return ShakeRoutine(startPos, intencity);
+            // A shake too small to move takes no frame, so each turn waits one.
+            yield return null;
+            timer = Time.time - start;
         }
     }
 }
