@@ -125,7 +125,7 @@ namespace UnityEngine
     {
         private Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
-        public Vector3 localPosition;
+        private Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
 
         public Vector3 up => new Vector3(0, 1, 0);
@@ -282,9 +282,9 @@ namespace UnityEngine
                     Call(behaviour, "Start");
                 }
             }
-            Behaviours.ForEach(b => Call(b, "FixedUpdate"));
+            Behaviours.Where(b => b.started).ToList().ForEach(b => Call(b, "FixedUpdate"));
             Physics2D.Step();
-            Behaviours.ForEach(b => Call(b, "Update"));
+            Behaviours.Where(b => b.started).ToList().ForEach(b => Call(b, "Update"));
             foreach (Coroutine coroutine in coroutines.ToList())
             {
                 bool owned = coroutines.Contains(coroutine) && !coroutine.owner.gameObject.destroyed;
@@ -364,7 +364,7 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; } = 0.02f;
     }
 
     public static class Screen

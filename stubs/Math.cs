@@ -66,7 +66,7 @@ namespace UnityEngine
     {
         public float x, y, z, w;
 
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        private Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
@@ -144,7 +144,7 @@ namespace UnityEngine
         public static float Min(float a, float b) => Math.Min(a, b);
         // As in Unity, 0 counts as positive.
         public static float Sign(float f) => f >= 0 ? 1 : -1;
-        public static float Clamp01(float t) => Math.Clamp(t, 0, 1);
+        internal static float Clamp01(float t) => Math.Clamp(t, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     }
 
