@@ -49,6 +49,8 @@ public class GameTests
         Cat.GetComponent<Rigidbody2D>().linearVelocity = Vector2.zero;
     }
 
+    private List<float> FadesOver(int frames) => Enumerable.Range(0, frames).Select(_ => { Play("wait 1"); return Fade; }).ToList();
+
     private void WaitUntil(Func<bool> done, int frames = 300)
     {
         for (int i = 0; i < frames && !done(); i++)
@@ -63,12 +65,7 @@ public class GameTests
     {
         Assert.Equal("Menu", Scenes.loaded);
         Play("new game");
-        var fades = new List<float>();
-        for (int i = 0; i < 60; i++)
-        {
-            Play("wait 1");
-            fades.Add(Fade);
-        }
+        List<float> fades = FadesOver(60);
         int covered = fades.IndexOf(1);
         Assert.True(covered > 10 && fades.Take(covered).SequenceEqual(fades.Take(covered).Order()));
         Assert.Equal(0, fades.Last());
@@ -309,12 +306,7 @@ public class GameTests
         Play("wait 10");
         Assert.True(Fade > 0);
         SceneFader.Instance.LoadScene("Menu");
-        var fades = new List<float>();
-        for (int i = 0; i < 50; i++)
-        {
-            Play("wait 1");
-            fades.Add(Fade);
-        }
+        List<float> fades = FadesOver(50);
         int covered = fades.IndexOf(1);
         Assert.True(covered > 0 && fades.Skip(covered).SequenceEqual(fades.Skip(covered).OrderDescending()));
         Assert.Equal((0f, "Menu"), (fades.Last(), Scenes.loaded));
