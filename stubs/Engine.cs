@@ -65,7 +65,7 @@ namespace UnityEngine
         internal bool kept;
         public int layer;
 
-        public GameObject(string name = "GameObject") : this(name, false) { }
+        public GameObject(string name) : this(name, false) { }
 
         // A prefab stays out of every scene: it is only copied.
         internal GameObject(string name, bool prefab)

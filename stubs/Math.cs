@@ -120,7 +120,7 @@ namespace UnityEngine
         public Color(float r, float g, float b) : this(r, g, b, 1) { }
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
-        public static Color white => new Color(1, 1, 1);
+        internal static Color white => new Color(1, 1, 1);
         public static Color blue => new Color(0, 0, 1);
         public static Color cyan => new Color(0, 1, 1);
         public static Color green => new Color(0, 1, 0);
