@@ -317,7 +317,7 @@ public class Cat : MonoBehaviour
                     // Prevent going up
                     if (rb.linearVelocityY > 0)
                     {
-                        if (Physics2D.Raycast(frontPaw.position, transform.right, speed * Time.fixedDeltaTime, groundLayer).collider == null)
+                        if (Physics2D.Raycast(frontPaw.position, transform.right * i, speed * Time.fixedDeltaTime, groundLayer).collider == null)
                         {
                             rb.linearVelocityY = 0;
                         }

@@ -17,9 +17,16 @@ public class Exiter : MonoBehaviour
 
 	private void OnEnable()
 	{
-		// Subscribed in OnEnable, so each re-enable adds another handler.
+		// Subscribed in OnEnable and released in OnDisable, so a re-enable adds no second handler.
 		pauseAction.Enable();
 		pauseAction.performed += OnExit;
+	}
+
+	private void OnDisable()
+	{
+		// A copy destroyed in Start leaves no handler on its action.
+		pauseAction.performed -= OnExit;
+		pauseAction.Disable();
 	}
 
 	private void Start()

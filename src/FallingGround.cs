@@ -16,6 +16,7 @@ public class FallingGround : MonoBehaviour
     [SerializeField] private float shakeSpeed;
     [SerializeField] private float fadeTime;
     [SerializeField] private float awakeDelay;
+    private bool falling;
     void Awake()
     {
         // Only a positive delay starts shaking on its own. Zero or less waits for the cat to touch
@@ -29,8 +30,10 @@ public class FallingGround : MonoBehaviour
         yield return ShakeMasterRoutine();
     }
     private void OnCollisionEnter2D(Collision2D collision) {
-        // Only objects carrying Cat start a shake, and every new contact starts another routine.
-        if(collision.gameObject.GetComponent<Cat>() != null){
+        // Only objects carrying Cat start a shake, and only the first contact: a second routine
+        // would pull the ground toward other points, and neither shake would end.
+        if(!falling && collision.gameObject.GetComponent<Cat>() != null){
+            falling = true;
             StartCoroutine(MasterRoutine());
         }
     }

@@ -11,6 +11,7 @@ public class RotatableRandomTile : Tile
     
     public override void GetTileData(Vector3Int position, ITilemap tilemap, ref TileData tileData)
     {
+        base.GetTileData(position, tilemap, ref tileData);
         // A null or empty array keeps the tile's own sprite. The int Range excludes its max, so
         // the index stays in bounds.
         if (sprites != null && sprites.Length > 0) // Choose a random sprite

@@ -36,6 +36,8 @@ public class SceneFader : MonoBehaviour
             return;
         }
 
+        // A fade still running for another scene is dropped, so only this one loads.
+        StopAllCoroutines();
         StartCoroutine(FadeAndLoad(sceneName));
         // Set right away, so repeat calls for this name during the fade are dropped.
         currentScene = sceneName;

@@ -354,6 +354,7 @@ namespace UnityEngine
 
         private static void Kill(GameObject target)
         {
+            target.components.OfType<MonoBehaviour>().Where(b => b.awake).ToList().ForEach(b => Call(b, "OnDisable"));
             target.destroyed = true;
             target.components.ForEach(c => c.destroyed = true);
             target.transform.children.ForEach(child => Kill(child.gameObject));

@@ -33,11 +33,13 @@ namespace UnityEngine.Tilemaps
     }
 
     /// <summary>
-    /// What a tilemap asks of a tile when it draws a cell; a subclass fills tileData.
+    /// What a tilemap asks of a tile when it draws a cell; the base gives the tile's own sprite, a subclass fills the rest.
     /// </summary>
     public class Tile : ScriptableObject
     {
-        public virtual void GetTileData(Vector3Int position, ITilemap tilemap, ref TileData tileData) { }
+        public Sprite sprite;
+
+        public virtual void GetTileData(Vector3Int position, ITilemap tilemap, ref TileData tileData) => tileData.sprite = sprite;
     }
 }
 
@@ -79,6 +81,8 @@ namespace UnityEngine.InputSystem
         public event Action<CallbackContext> performed;
 
         public void Enable() => enabled = true;
+
+        public void Disable() => enabled = false;
 
         /// <summary>
         /// The host's key press: an enabled action reports it.

@@ -142,7 +142,7 @@ public class GameTests
     }
 
     [Fact]
-    public void WalkingDownTheSlopeKeepsTheCatOnIt()
+    public void WalkingDownAndUpTheSlopeKeepsTheCatOnIt()
     {
         NewGame();
         Place(7.5f, 0.25f);
@@ -154,6 +154,11 @@ public class GameTests
             float surface = Math.Min(0, -0.5f * (CatAt.x - 0.4f - 8));
             Assert.InRange(CatAt.y - 0.25f - surface, -0.06f, 0.02f);
         }
+
+        // Facing left, the probe ahead must look left to keep the climb: the top takes under 35 frames, not 39.
+        Place(10.6f, -0.75f);
+        Play("left");
+        WaitUntil(() => CatAt.y >= 0.25f, 35);
     }
 
     [Fact]
@@ -368,6 +373,14 @@ public class GameTests
         Assert.Equal(visual.color.a, Scenes.Get<Tilemap>(ground, "groundFill").color.a);
         Play("wait 40");
         Assert.True(ground == null && CatAt.y < -2.5f);
+
+        // Stepping off and on again while it shakes starts no second shake, which would hold it up for good.
+        Engine.Start("Level");
+        Play("wait 1");
+        ground = Object.FindAnyObjectByType<FallingGround>();
+        Place(14.3f, -2.25f);
+        Play("right", "wait 3", "left", "wait 4", "right", "wait 4", "release", "wait 60");
+        Assert.True(ground == null);
     }
 
     [Fact]
