@@ -6,6 +6,8 @@ public class Checkpoint : MonoBehaviour
     [SerializeField] private int id;
     public int ID { get { return id; } }
 
+    int catCounter;
+
     /// <summary>
     /// Entering saves, starts warming and refills any spawner whose coffee was taken.
     /// </summary>
@@ -16,6 +18,9 @@ public class Checkpoint : MonoBehaviour
         {
             return;
         }
+
+        // Counts overlapping cat colliders so warming stops only when the last one leaves.
+        catCounter++;
 
         c.CheckpointID = ID;
         c.isWarming = true;
@@ -34,6 +39,10 @@ public class Checkpoint : MonoBehaviour
         {
             return;
         }
+
+        catCounter--;
+        if (catCounter > 0)
+        { return; }
 
         c.isWarming = false;
     }
