@@ -33,13 +33,11 @@ namespace UnityEngine.Tilemaps
     }
 
     /// <summary>
-    /// What a tilemap asks of a tile when it draws a cell; the base gives the tile's own sprite, a subclass fills the rest.
+    /// What a tilemap asks of a tile when it draws a cell; a subclass fills tileData.
     /// </summary>
     public class Tile : ScriptableObject
     {
-        public Sprite sprite;
-
-        public virtual void GetTileData(Vector3Int position, ITilemap tilemap, ref TileData tileData) => tileData.sprite = sprite;
+        public virtual void GetTileData(Vector3Int position, ITilemap tilemap, ref TileData tileData) { }
     }
 }
 
