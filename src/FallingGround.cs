@@ -61,11 +61,11 @@ public class FallingGround : MonoBehaviour
         Destroy(gameObject);
     }
     /// <summary>
-    /// Moves out to a random point within radius intencity, then back to startPos. Each leg stops
+    /// Moves out to a random point within radius intensity, then back to startPos. Each leg stops
     /// within 0.001 squared distance, about 0.03 units.
     /// </summary>
-    private IEnumerator ShakeRoutine(Vector2 startPos, float intencity){
-        Vector2 newPos = Random.insideUnitCircle * intencity + startPos;
+    private IEnumerator ShakeRoutine(Vector2 startPos, float intensity){
+        Vector2 newPos = Random.insideUnitCircle * intensity + startPos;
 
         while(((Vector2)visualGround.transform.position - newPos).sqrMagnitude > 0.001){
             visualGround.transform.position = Vector2.MoveTowards(visualGround.transform.position, newPos, shakeSpeed * Time.deltaTime);
@@ -85,8 +85,8 @@ public class FallingGround : MonoBehaviour
         while(timer < shakeTime){
             // The curve is sampled on normalised time 0..1. For example, timer 1 with shakeTime 2
             // samples at 0.5.
-            float intencity = shake.Evaluate(timer / shakeTime);
-            yield return ShakeRoutine(startPos, intencity);
+            float intensity = shake.Evaluate(timer / shakeTime);
+            yield return ShakeRoutine(startPos, intensity);
             // A shake too small to move takes no frame, so each turn waits one.
             yield return null;
             timer = Time.time - start;
