@@ -13,7 +13,7 @@ public class AspectRatioController : MonoBehaviour
 
 	private void AdjustCamera()
 	{
-		float windowAspect = (float)Screen.width / (float)Screen.height;
+		float windowAspect = (float)Screen.width / Screen.height;
 
 		float scaleHeight = windowAspect / targetAspect;
 
