@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UI = UnityEngine.UI;
 using UnityEngine.InputSystem;
 
 /// <summary>
@@ -30,7 +29,7 @@ public class Cat : MonoBehaviour
     [SerializeField] private Transform backPaw;
     [SerializeField] private Transform frontPaw;
     [SerializeField] private LayerMask groundLayer;
-    [SerializeField] private UnityEngine.UI.Image warmFillArea;
+    [SerializeField] private Image warmFillArea;
     [SerializeField] private Color coldColor;
     [SerializeField] private Color warmColor;
     [SerializeField] private Slider warmthBar;
@@ -162,7 +161,7 @@ public class Cat : MonoBehaviour
     public void Restart()
     {
         warmthLevel = 1;
-        GoToCheckoint();
+        GoToCheckpoint();
     }
 
     public void DrinkCoffee()
@@ -189,7 +188,7 @@ public class Cat : MonoBehaviour
         { impact = speed * Mathf.Sign(impact); }
     }
 
-    private void GoToCheckoint()
+    private void GoToCheckpoint()
     {
         Checkpoint[] checkpoints = FindObjectsByType<Checkpoint>(FindObjectsSortMode.None);
 
@@ -276,10 +275,10 @@ public class Cat : MonoBehaviour
         {
             // Facing direction from the sprite flip; the box probes wallHitDistance ahead, 0.2
             // shorter than the collider so the floor is not hit.
-            int i = transform.localScale.x > 0 ? 1 : -1;
+            int facing = transform.localScale.x > 0 ? 1 : -1;
             
             // Only blocks motion into the wall; moving away is still allowed.
-            if (Physics2D.OverlapBox(transform.position + wallHitDistance / 2 * i * Vector3.right, new Vector2(wallHitDistance, physicalCollider.bounds.size.y - 0.2f), 0, groundLayer) != null && impact * i > 0)
+            if (Physics2D.OverlapBox(transform.position + wallHitDistance / 2 * facing * Vector3.right, new Vector2(wallHitDistance, physicalCollider.bounds.size.y - 0.2f), 0, groundLayer) != null && impact * facing > 0)
             {
                 rb.linearVelocityX = 0;
             }
@@ -297,9 +296,9 @@ public class Cat : MonoBehaviour
             // Middle ray distance must equal the mean of the paw distances, i.e. one straight
             // surface under the cat, not a step edge.
             bool isMiddleGrounded = Mathf.Abs((middlePawHit.collider != null ? middlePawHit.distance : Mathf.Infinity) - ((distfrontPaw + distbackPaw) / 2)) < 0.01f;
-            // Positive slope means ground drops ahead. Example: back 0.5, front 0.2, paws 0.6
+            // Positive slope means ground rises ahead. Example: back 0.5, front 0.2, paws 0.6
             // apart facing right gives 0.3/0.6 = 0.5.
-            float dif = (distbackPaw - distfrontPaw) * i;
+            float dif = (distbackPaw - distfrontPaw) * facing;
             float dist = Mathf.Abs(backPaw.position.x - frontPaw.position.x);
             float slopeValue = dif / dist;
 
@@ -317,7 +316,7 @@ public class Cat : MonoBehaviour
                     // Prevent going up
                     if (rb.linearVelocityY > 0)
                     {
-                        if (Physics2D.Raycast(frontPaw.position, transform.right * i, speed * Time.fixedDeltaTime, groundLayer).collider == null)
+                        if (Physics2D.Raycast(frontPaw.position, transform.right * facing, speed * Time.fixedDeltaTime, groundLayer).collider == null)
                         {
                             rb.linearVelocityY = 0;
                         }
